@@ -1110,8 +1110,9 @@ namespace TELLAVEL.Data.BrinoNex
                 //if an output parameter is a plsql ref cursor, we need to handle the
                 //backend resultset cursor for that parameter first -- make sure the
                 //backend resultset does not reset the open reference cursor
-                //should be the first loop before we handle parsing column buffers
-                IfxParameter cursorParam = GetOutputCursorParameter();
+                //should be the first loop before we handle parsing column buffers; a batch
+                //insert binds no per-parameter buffers and returns no cursor
+                IfxParameter cursorParam = isBatchInsert ? null : GetOutputCursorParameter();
                 if (cursorParam != null)
                 {
                     IntPtr cursHandle = GenerateCursorStmtHandle(cursorParam);
