@@ -50,6 +50,7 @@ namespace TELLAVEL.Data.BrinoNex
             Write("Exit", null);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         void Write(string what, string args)
         {
             // Frame 0 is this method, 1 ApiEntry or ApiExit, 2 the traced member.
