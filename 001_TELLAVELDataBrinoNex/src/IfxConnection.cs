@@ -346,15 +346,17 @@ namespace TELLAVEL.Data.BrinoNex
         {
             if (_executing || _fetching)
             {
+                // Flags left by a command collected with its reader belong to no live command.
+                bool busy = false;
                 foreach (WeakReference reference in _commands.ToArray())
                 {
                     IfxCommand command = (IfxCommand)reference.Target;
-                    if (null != command)
+                    if (null != command && !command.RecoverFromConnection())
                     {
-                        command.RecoverFromConnection();
+                        busy = true;
                     }
                 }
-                if (_executing || _fetching)
+                if (busy)
                 {
                     throw ADP.InvalidOperation(method + " requires an available connection; the connection is busy with another command's open data reader.");
                 }
