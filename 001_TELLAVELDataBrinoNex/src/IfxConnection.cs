@@ -363,9 +363,13 @@ namespace TELLAVEL.Data.BrinoNex
             return _localTransaction;
         }
 
+        /// <summary>
+        /// The command holds no reader: also a command that failed after the connection went fetching.
+        /// </summary>
         internal void SetStateExecutingFalse()
         {
             _executing = false;
+            _fetching = false;
         }
 
         internal void SetStateFetchingTrue()

@@ -189,8 +189,9 @@ namespace TELLAVEL.Data.BrinoNex
             switch (direction)
             {
                 case ParameterDirection.InputOutput: return 2;
-                case ParameterDirection.Output: return 4;
-                case ParameterDirection.ReturnValue: return 5;
+                case ParameterDirection.Output:
+                // SQLBindParameter takes no SQL_RETURN_VALUE (5): a return value binds as output.
+                case ParameterDirection.ReturnValue: return 4;
                 default: return 1;
             }
         }

@@ -1,0 +1,183 @@
+using System;
+using System.Data;
+using System.Linq;
+using TELLAVEL.Data.BrinoNex;
+using Xunit;
+
+namespace TELLAVEL.Data.BrinoNex.Tests
+{
+    public class ParameterTests
+    {
+        static IfxCommand Proc(IfxConnection c, string name)
+        {
+            return new IfxCommand(name, c) { CommandType = CommandType.StoredProcedure };
+        }
+
+        static IfxParameter Param(IfxCommand cmd, IfxType type, ParameterDirection direction, object value = null)
+        {
+            return cmd.Parameters.Add(new IfxParameter("p" + cmd.Parameters.Count, type) { Direction = direction, Value = value });
+        }
+
+        [Fact]
+        public void ValuesRoundTrip()
+        {
+            using (IfxConnection c = Db.Open())
+            {
+                Db.Run(c, "DROP TABLE IF EXISTS pm_v; CREATE TABLE pm_v (i int, l bigint, s smallint, d numeric(12,4), f float8, t varchar(40), dt timestamp, b boolean, y bytea, n int)");
+                DateTime dt = new DateTime(2024, 2, 29, 13, 45, 6, 123);
+                object[] v = { 42, 1L << 40, (short)-7, -12345.6789m, 2.5, "héllo", dt, true, new byte[] { 0, 1, 255 }, DBNull.Value };
+                using (IfxCommand cmd = new IfxCommand("INSERT INTO pm_v VALUES (?,?,?,?,?,?,?,?,?,?)", c))
+                {
+                    foreach (object x in v) cmd.Parameters.Add("p", x);
+                    Assert.Equal(1, cmd.ExecuteNonQuery());
+                }
+                using (IfxCommand cmd = new IfxCommand("SELECT * FROM pm_v WHERE i = ? AND l = ? AND dt = ? AND b = ?", c))
+                {
+                    cmd.Parameters.Add(new IfxParameter { DbType = DbType.Int32, Value = 42 });
+                    cmd.Parameters.Add("l", IfxType.BigInt).Value = 1L << 40;
+                    cmd.Parameters.Add(new IfxParameter { DbType = DbType.DateTime, Value = dt });
+                    cmd.Parameters.Add("b", IfxType.Boolean).Value = true;
+                    using (IfxDataReader r = cmd.ExecuteReader())
+                    {
+                        Assert.True(r.Read());
+                        object[] got = new object[r.FieldCount];
+                        r.GetValues(got);
+                        Assert.Equal(v, got);
+                        Assert.False(r.Read());
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void StoredProcedureReturnAndOutputValues()
+        {
+            using (IfxConnection c = Db.Open())
+            {
+                Db.Run(c, "CREATE OR REPLACE FUNCTION pm_add(a int, b int) RETURNS int AS 'SELECT a + b' LANGUAGE sql");
+                Db.Run(c, "CREATE OR REPLACE FUNCTION pm_io(a int, INOUT b int, OUT t text) AS 'SELECT a * b, ''né'' || a' LANGUAGE sql");
+                using (IfxCommand cmd = Proc(c, "pm_add"))
+                {
+                    IfxParameter ret = Param(cmd, IfxType.Integer, ParameterDirection.ReturnValue);
+                    Param(cmd, IfxType.Integer, ParameterDirection.Input, 2);
+                    Param(cmd, IfxType.Integer, ParameterDirection.Input, 40);
+                    Assert.Equal("{?=CALL pm_add(?,?)}", cmd.AdjustedCommandText);
+                    cmd.ExecuteNonQuery();
+                    Assert.Equal(42, ret.Value);
+                }
+                using (IfxCommand cmd = Proc(c, "pm_io"))
+                {
+                    Param(cmd, IfxType.Integer, ParameterDirection.Input, 6);
+                    IfxParameter b = Param(cmd, IfxType.Integer, ParameterDirection.InputOutput, 7);
+                    IfxParameter t = Param(cmd, IfxType.VarChar, ParameterDirection.Output);
+                    cmd.ExecuteNonQuery();
+                    Assert.Equal(42, b.Value);
+                    Assert.Equal("né6", t.Value);
+                }
+            }
+        }
+
+        [Fact]
+        public void PreparedCommandRunsWithEachExecutionsValues()
+        {
+            using (IfxConnection c = Db.Open())
+            {
+                Db.Run(c, "DROP TABLE IF EXISTS pm_p; CREATE TABLE pm_p (a int, t text)");
+                using (IfxCommand cmd = new IfxCommand("INSERT INTO pm_p VALUES (?, ?)", c))
+                {
+                    IfxParameter a = cmd.Parameters.Add("a", IfxType.Integer);
+                    IfxParameter t = cmd.Parameters.Add("t", IfxType.VarChar);
+                    cmd.Prepare();
+                    for (int i = 1; i <= 3; i++)
+                    {
+                        a.Value = i;
+                        t.Value = new string((char)('a' + i), i * 5000);
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                using (IfxCommand cmd = new IfxCommand("SELECT string_agg(a || left(t, 1) || length(t), ',' ORDER BY a) FROM pm_p", c))
+                {
+                    Assert.Equal("1b5000,2c10000,3d15000", cmd.ExecuteScalar());
+                }
+            }
+        }
+
+        [Fact]
+        public void LargeObjectsReadBackWhole()
+        {
+            using (IfxConnection c = Db.Open())
+            {
+                Db.Run(c, "DROP TABLE IF EXISTS pm_lob; CREATE TABLE pm_lob (b bytea, t text)");
+                byte[] blob = new byte[200001];
+                new Random(5).NextBytes(blob);
+                char[] clob = Enumerable.Range(0, 100001).Select(i => "aé€z"[i % 4]).ToArray();
+                using (IfxCommand cmd = new IfxCommand("INSERT INTO pm_lob VALUES (?, ?)", c))
+                {
+                    cmd.Parameters.Add("b", IfxType.Blob).Value = blob;
+                    cmd.Parameters.Add("t", IfxType.Clob).Value = clob;
+                    cmd.ExecuteNonQuery();
+                    Assert.True(cmd._loautoset);
+                }
+                using (IfxCommand cmd = new IfxCommand("SELECT b, t FROM pm_lob", c))
+                using (IfxDataReader r = cmd.ExecuteReader())
+                {
+                    Assert.True(r.Read());
+                    Assert.Equal(blob, r.GetValue(0));
+                    Assert.Equal(new string(clob), r.GetString(1));
+                }
+            }
+        }
+
+        [Fact]
+        public void CloneRunsOnItsOwnValues()
+        {
+            using (IfxConnection c = Db.Open())
+            using (IfxCommand cmd = new IfxCommand("SELECT ? || ?", c))
+            {
+                cmd.Parameters.Add("a", "x");
+                cmd.Parameters.Add("b", "y");
+                Assert.Equal("xy", cmd.ExecuteScalar());
+                using (IfxCommand clone = (IfxCommand)((ICloneable)cmd).Clone())
+                {
+                    clone.Parameters[1].Value = "zz";
+                    Assert.Equal("xzz", clone.ExecuteScalar());
+                    Assert.Equal("xy", cmd.ExecuteScalar());
+                    Assert.Equal("y", cmd.Parameters[1].Value);
+                }
+            }
+        }
+
+        [Fact]
+        public void UserDefinedTypeFormatStaysOnItsCommand()
+        {
+            IfxConnection c = new IfxConnection(Db.ConnectionString);
+            IfxCommand bytes = new IfxCommand("x", c), other = new IfxCommand("x", c);
+            bytes.UserDefinedTypeFormat = "Bytes";
+            Assert.Equal(typeof(byte[]), bytes.MappingTable.FromIfxType(IfxType.Udt)._type);
+            Assert.Equal(DbType.Binary, bytes.MappingTable.FromSqlType(Ifx32.SQL_TYPE.UDT_VARYING)._dbType);
+            Assert.Equal(DbType.Binary, ((IfxCommand)((ICloneable)bytes).Clone()).MappingTable.FromIfxType(IfxType.Udt)._dbType);
+            Assert.Equal(DbType.String, other.MappingTable.FromIfxType(IfxType.Udt)._dbType);
+            Assert.Equal(typeof(string), new IfxCommand("x", c).MappingTable.FromSqlType(Ifx32.SQL_TYPE.UDT_VARYING)._type);
+            bytes.UserDefinedTypeFormat = "string";
+            Assert.Equal(DbType.String, bytes.MappingTable.FromSqlType(Ifx32.SQL_TYPE.UDT_VARYING)._dbType);
+        }
+
+        [Fact]
+        public void RefCursorIdReadThenDriverRefusesCursor()
+        {
+            using (IfxConnection c = Db.Open())
+            {
+                Db.Run(c, "CREATE OR REPLACE FUNCTION pm_cur() RETURNS bigint AS 'SELECT 1234567890123' LANGUAGE sql");
+                using (IfxCommand cmd = Proc(c, "pm_cur"))
+                {
+                    IfxParameter cursor = Param(cmd, IfxType.Cursor, ParameterDirection.ReturnValue);
+                    IfxException e = Assert.Throws<IfxException>(() => cmd.ExecuteReader());
+                    Assert.Contains("HYC00", e.Message);
+                    Assert.Equal(1234567890123L, cursor.Value);
+                }
+                // The failure leaves the connection free for the next command.
+                Assert.Equal(1, new IfxCommand("SELECT 1", c).ExecuteScalar());
+            }
+        }
+    }
+}
