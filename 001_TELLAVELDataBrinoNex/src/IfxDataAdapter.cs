@@ -652,11 +652,16 @@ namespace TELLAVEL.Data.BrinoNex
 
         /// <summary>
         /// Batching ends the same way a batch is cleared, so the combined command is disposed even
-        /// when the update stops early.
+        /// when the update stops early. The insert command leaves batch insert mode, so a later
+        /// row-by-row update or execute of it runs as a single insert.
         /// </summary>
         protected override void TerminateBatching()
         {
             this.ClearBatch();
+            if (isBatchInsert)
+            {
+                InsertCommand.IsBatchInsert = false;
+            }
         }
 
         /// <summary>
