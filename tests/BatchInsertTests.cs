@@ -64,7 +64,7 @@ namespace TELLAVEL.Data.BrinoNex.Tests
         {
             using var c = Db.Open(Utf8);
             Db.Run(c, "DROP TABLE IF EXISTS bt_refused");
-            Db.Run(c, "CREATE TABLE bt_refused (id int, name varchar(40), data bytea)");
+            Db.Run(c, "CREATE TABLE bt_refused (id int, name text, data bytea)");
             var a = Adapter(c, "bt_refused", ("id", DbType.Int32));
             Assert.Equal("UpdateBatchSize should be greater than 0.", Assert.Throws<Exception>(() => a.UpdateBatchSize = 0).Message);
 
@@ -82,6 +82,8 @@ namespace TELLAVEL.Data.BrinoNex.Tests
             a.InsertCommand.Parameters[0].IfxType = IfxType.NVarChar;
             Assert.Contains("not support nvarchar", Assert.Throws<Exception>(() => a.Update(Ids(1, 2))).Message);
             a = Adapter(c, "bt_refused", ("id", DbType.Int32), ("data", DbType.Binary));
+            Assert.Contains("not support big object", Assert.Throws<Exception>(() => a.Update(Ids(1, 2))).Message);
+            a = Adapter(c, "bt_refused", ("id", DbType.Int32), ("name", DbType.String));
             Assert.Contains("not support big object", Assert.Throws<Exception>(() => a.Update(Ids(1, 2))).Message);
 
             using var plain = Db.Open();

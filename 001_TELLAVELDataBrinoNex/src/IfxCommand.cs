@@ -1464,7 +1464,7 @@ namespace TELLAVEL.Data.BrinoNex
                     _connection.HandleError(hstmt, Ifx32.SQL_HANDLE.STMT, retcode);
                 }
                 if (sqlType == Ifx32.SQL_TYPE.UDT_BLOB || sqlType == Ifx32.SQL_TYPE.UDT_CLOB
-                     || sqlType == Ifx32.SQL_TYPE.LONGVARBINARY || sqlType == Ifx32.SQL_TYPE.LONGVARCHAR)
+                     || sqlType == Ifx32.SQL_TYPE.LONGVARBINARY || sqlType == Ifx32.SQL_TYPE.LONGVARCHAR || sqlType == Ifx32.SQL_TYPE.WLONGVARCHAR)
                 {
                     hasBigObjs = true;
                 }
