@@ -1111,8 +1111,8 @@ namespace TELLAVEL.Data.BrinoNex
                 //backend resultset cursor for that parameter first -- make sure the
                 //backend resultset does not reset the open reference cursor
                 //should be the first loop before we handle parsing column buffers; a batch
-                //insert binds no per-parameter buffers and returns no cursor
-                IfxParameter cursorParam = isBatchInsert ? null : GetOutputCursorParameter();
+                //insert or a SchemaOnly prepare binds no per-parameter buffers and returns no cursor
+                IfxParameter cursorParam = (isBatchInsert || dataReader.IsBehavior(CommandBehavior.SchemaOnly)) ? null : GetOutputCursorParameter();
                 if (cursorParam != null)
                 {
                     IntPtr cursHandle = GenerateCursorStmtHandle(cursorParam);

@@ -447,8 +447,8 @@ namespace TELLAVEL.Data.BrinoNex
         }
 
         /// <summary>
-        /// Marks IsKey on the columns of the base tables' primary keys, which the key-info statement
-        /// reads.
+        /// Marks IsKey on the columns of the base tables' primary keys that the result holds whole,
+        /// which the key-info statement reads.
         /// </summary>
         void MarkKeyColumns(DataTable schema)
         {
@@ -464,20 +464,29 @@ namespace TELLAVEL.Data.BrinoNex
                 string schemaName = (string)row[SchemaTableColumn.BaseSchemaName];
                 Ifx32.RETCODE retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLPrimaryKeysW(_keyinfostmt, null, 0, 0 == schemaName.Length ? null : schemaName, -3, table, -3);
                 HandleError(_keyinfostmt, retcode);
+                List<DataRow> keyColumns = new List<DataRow>();
+                bool wholeKey = true;
                 while (Ifx32.RETCODE.NO_DATA != (retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLFetch(_keyinfostmt)))
                 {
                     HandleError(_keyinfostmt, retcode);
                     // Column 4 of the primary key result is COLUMN_NAME.
                     object keyColumn = FetchValue(_keyinfostmt, 4, Ifx32.SQL_C.WCHAR);
+                    int found = keyColumns.Count;
                     foreach (DataRow column in schema.Rows)
                     {
                         if (table == (string)column[SchemaTableColumn.BaseTableName] && keyColumn.Equals(column[SchemaTableColumn.BaseColumnName]))
                         {
-                            column[SchemaTableColumn.IsKey] = true;
+                            keyColumns.Add(column);
                         }
                     }
+                    wholeKey &= found < keyColumns.Count;
                 }
                 UnsafeNativeMethods.Ifx32.SQLFreeStmt(_keyinfostmt, Ifx32.STMT.SQL_CLOSE);
+                // Part of a key identifies no row: its columns are marked only when all are in the result.
+                for (int i = 0; wholeKey && i < keyColumns.Count; i++)
+                {
+                    keyColumns[i][SchemaTableColumn.IsKey] = true;
+                }
             }
         }
 
