@@ -32,6 +32,7 @@ namespace TELLAVEL.Data.BrinoNex.Tests
             Assert.Equal("amount", r.GetName(2));
             Assert.Equal(3, r.GetOrdinal("BORN"));
             Assert.Equal(typeof(decimal), r.GetFieldType(2));
+            Assert.True(r.HasRows);
             Assert.True(r.Read());
             Assert.Equal(1, r.GetInt32(0));
             Assert.Equal("n1", r.GetString(1));
@@ -43,6 +44,9 @@ namespace TELLAVEL.Data.BrinoNex.Tests
             Assert.False(r.IsDBNull(2));
             Assert.True(r.Read());
             Assert.False(r.Read());
+            r.Close();
+            using IfxDataReader none = new IfxCommand("SELECT id FROM rd_t WHERE id < 0", c).ExecuteReader();
+            Assert.False(none.HasRows);
         }
 
         [Fact]

@@ -43,6 +43,7 @@ namespace TELLAVEL.Data.BrinoNex
         object[] _values;
         int _rowsRead;
         bool _noMoreRows;
+        bool _peeked;
 
         internal IfxDataReader(IntPtr stmt, IntPtr keyinfostmt, IfxCommand command, CommandBehavior behavior, CMDWrapper cmdWrapper)
         {
@@ -144,6 +145,7 @@ namespace TELLAVEL.Data.BrinoNex
             _values = null;
             _rowsRead = 0;
             _noMoreRows = false;
+            _peeked = false;
             if (0 == count && !IsBehavior(CommandBehavior.SchemaOnly))
             {
                 IntPtr rowCount;
@@ -206,6 +208,11 @@ namespace TELLAVEL.Data.BrinoNex
         public override bool Read()
         {
             CheckOpen();
+            if (_peeked)
+            {
+                _peeked = false;
+                return true;
+            }
             if (IsBehavior(CommandBehavior.SchemaOnly) || 0 == Columns.Length || _noMoreRows || (IsBehavior(CommandBehavior.SingleRow) && 0 < _rowsRead))
             {
                 _values = null;
@@ -385,7 +392,15 @@ namespace TELLAVEL.Data.BrinoNex
 
         public override bool HasRows
         {
-            get { return 0 < _rowsRead || (!_noMoreRows && 0 < FieldCount && !IsBehavior(CommandBehavior.SchemaOnly)); }
+            get
+            {
+                // The first row is fetched ahead and handed out by the next Read.
+                if (0 == _rowsRead && !_noMoreRows)
+                {
+                    _peeked = Read();
+                }
+                return 0 < _rowsRead;
+            }
         }
 
         public override bool IsClosed
