@@ -17,7 +17,7 @@ namespace TELLAVEL.Data.BrinoNex.Tests
         {
             using (IfxCommand cmd = new IfxCommand("INSERT INTO cn_tx VALUES (?)", c, t))
             {
-                cmd.Parameters.Add("id", id);
+                cmd.Parameters.Add(new IfxParameter { Value = id });
                 cmd.ExecuteNonQuery();
             }
         }
@@ -44,11 +44,11 @@ namespace TELLAVEL.Data.BrinoNex.Tests
             {
                 Db.Run(c, "DROP TABLE IF EXISTS cn_tx");
                 Db.Run(c, "CREATE TABLE cn_tx (id int)");
-                IfxTransaction t = c.BeginTransaction();
+                IfxTransaction t = (IfxTransaction)c.BeginTransaction();
                 Insert(c, 1, t);
                 t.Commit();
                 Assert.Equal(1L, Count(c, "cn_tx"));
-                t = c.BeginTransaction();
+                t = (IfxTransaction)c.BeginTransaction();
                 Insert(c, 2);
                 Assert.Equal(2L, Count(c, "cn_tx"));
                 t.Rollback();

@@ -15,7 +15,9 @@ namespace TELLAVEL.Data.BrinoNex.Tests
 
         static IfxParameter Param(IfxCommand cmd, IfxType type, ParameterDirection direction, object value = null)
         {
-            return cmd.Parameters.Add(new IfxParameter("p" + cmd.Parameters.Count, type) { Direction = direction, Value = value });
+            IfxParameter p = new IfxParameter { IfxType = type, Direction = direction, Value = value };
+            cmd.Parameters.Add(p);
+            return p;
         }
 
         [Fact]
@@ -28,15 +30,15 @@ namespace TELLAVEL.Data.BrinoNex.Tests
                 object[] v = { 42, 1L << 40, (short)-7, -12345.6789m, 2.5, "héllo", dt, true, new byte[] { 0, 1, 255 }, DBNull.Value };
                 using (IfxCommand cmd = new IfxCommand("INSERT INTO pm_v VALUES (?,?,?,?,?,?,?,?,?,?)", c))
                 {
-                    foreach (object x in v) cmd.Parameters.Add("p", x);
+                    foreach (object x in v) cmd.Parameters.Add(new IfxParameter { Value = x });
                     Assert.Equal(1, cmd.ExecuteNonQuery());
                 }
                 using (IfxCommand cmd = new IfxCommand("SELECT * FROM pm_v WHERE i = ? AND l = ? AND dt = ? AND b = ?", c))
                 {
                     cmd.Parameters.Add(new IfxParameter { DbType = DbType.Int32, Value = 42 });
-                    cmd.Parameters.Add("l", IfxType.BigInt).Value = 1L << 40;
+                    cmd.Parameters.Add(new IfxParameter { IfxType = IfxType.BigInt, Value = 1L << 40 });
                     cmd.Parameters.Add(new IfxParameter { DbType = DbType.DateTime, Value = dt });
-                    cmd.Parameters.Add("b", IfxType.Boolean).Value = true;
+                    cmd.Parameters.Add(new IfxParameter { IfxType = IfxType.Boolean, Value = true });
                     using (IfxDataReader r = cmd.ExecuteReader())
                     {
                         Assert.True(r.Read());
@@ -85,8 +87,10 @@ namespace TELLAVEL.Data.BrinoNex.Tests
                 Db.Run(c, "DROP TABLE IF EXISTS pm_p; CREATE TABLE pm_p (a int, t text)");
                 using (IfxCommand cmd = new IfxCommand("INSERT INTO pm_p VALUES (?, ?)", c))
                 {
-                    IfxParameter a = cmd.Parameters.Add("a", IfxType.Integer);
-                    IfxParameter t = cmd.Parameters.Add("t", IfxType.VarChar);
+                    IfxParameter a = new IfxParameter { IfxType = IfxType.Integer };
+                    IfxParameter t = new IfxParameter { IfxType = IfxType.VarChar };
+                    cmd.Parameters.Add(a);
+                    cmd.Parameters.Add(t);
                     cmd.Prepare();
                     for (int i = 1; i <= 3; i++)
                     {
@@ -113,8 +117,8 @@ namespace TELLAVEL.Data.BrinoNex.Tests
                 char[] clob = Enumerable.Range(0, 100001).Select(i => "aé€z"[i % 4]).ToArray();
                 using (IfxCommand cmd = new IfxCommand("INSERT INTO pm_lob VALUES (?, ?)", c))
                 {
-                    cmd.Parameters.Add("b", IfxType.Blob).Value = blob;
-                    cmd.Parameters.Add("t", IfxType.Clob).Value = clob;
+                    cmd.Parameters.Add(new IfxParameter { IfxType = IfxType.Blob, Value = blob });
+                    cmd.Parameters.Add(new IfxParameter { IfxType = IfxType.Clob, Value = clob });
                     cmd.ExecuteNonQuery();
                     Assert.True(cmd._loautoset);
                 }
@@ -134,8 +138,8 @@ namespace TELLAVEL.Data.BrinoNex.Tests
             using (IfxConnection c = Db.Open())
             using (IfxCommand cmd = new IfxCommand("SELECT ? || ?", c))
             {
-                cmd.Parameters.Add("a", "x");
-                cmd.Parameters.Add("b", "y");
+                cmd.Parameters.Add(new IfxParameter { Value = "x" });
+                cmd.Parameters.Add(new IfxParameter { Value = "y" });
                 Assert.Equal("xy", cmd.ExecuteScalar());
                 using (IfxCommand clone = (IfxCommand)((ICloneable)cmd).Clone())
                 {

@@ -59,7 +59,7 @@ namespace TELLAVEL.Data.BrinoNex.Tests
                 Db.Run(c, "DROP TABLE IF EXISTS cn_dup");
                 Db.Run(c, "CREATE TABLE cn_dup (id int PRIMARY KEY)");
                 IfxCommand insert = new IfxCommand("INSERT INTO cn_dup VALUES (?)", c);
-                insert.Parameters.Add("id", 1);
+                insert.Parameters.Add(new IfxParameter { Value = 1 });
                 insert.ExecuteNonQuery();
                 IfxException e = Assert.Throws<IfxException>(() => Db.Run(c, "SELEC 1"));
                 Assert.Contains("[42601]", e.Message);

@@ -17,7 +17,7 @@ namespace TELLAVEL.Data.BrinoNex.Tests
             {
                 IfxCommand cmd = new IfxCommand("INSERT INTO rd_t VALUES (?, ?, ?, ?)", c);
                 foreach (object v in new object[] { i, "n" + i, i * 1.25m, i == 2 ? DBNull.Value : new DateTime(2000 + i, 1, i) })
-                    cmd.Parameters.Add(new IfxParameter(null, v));
+                    cmd.Parameters.Add(new IfxParameter { Value = v });
                 cmd.ExecuteNonQuery();
             }
             return c;
@@ -75,8 +75,8 @@ namespace TELLAVEL.Data.BrinoNex.Tests
                 Assert.False(r.NextResult());
             }
             cmd.CommandText = "UPDATE rd_t SET name = ? WHERE id > ?";
-            cmd.Parameters.Add(new IfxParameter(null, "x"));
-            cmd.Parameters.Add(new IfxParameter(null, 1));
+            cmd.Parameters.Add(new IfxParameter { Value = "x" });
+            cmd.Parameters.Add(new IfxParameter { Value = 1 });
             using (IfxDataReader r = cmd.ExecuteReader())
                 Assert.Equal(2, r.RecordsAffected);
         }
@@ -93,7 +93,7 @@ namespace TELLAVEL.Data.BrinoNex.Tests
         {
             using IfxConnection c = Table();
             IfxCommand cmd = new IfxCommand("SELECT name, id FROM rd_t WHERE id > ?", c);
-            cmd.Parameters.Add(new IfxParameter(null, 0));
+            cmd.Parameters.Add(new IfxParameter { Value = 0 });
             DataTable t = new DataTable();
             new IfxDataAdapter(cmd).FillSchema(t, SchemaType.Source);
             Assert.Equal("id", Assert.Single(t.PrimaryKey).ColumnName);
@@ -116,13 +116,13 @@ namespace TELLAVEL.Data.BrinoNex.Tests
         {
             using IfxConnection c = Table();
             IfxCommand cmd = new IfxCommand("SELECT name, id FROM rd_t WHERE id >= ? ORDER BY id", c);
-            cmd.Parameters.Add(new IfxParameter(null, 2));
+            cmd.Parameters.Add(new IfxParameter { Value = 2 });
             Assert.Equal("n2", cmd.ExecuteScalar());
             cmd.Parameters[0].Value = 9;
             Assert.Null(cmd.ExecuteScalar());
             cmd = new IfxCommand("UPDATE rd_t SET name = ? WHERE id >= ?", c);
-            cmd.Parameters.Add(new IfxParameter(null, "x"));
-            cmd.Parameters.Add(new IfxParameter(null, 2));
+            cmd.Parameters.Add(new IfxParameter { Value = "x" });
+            cmd.Parameters.Add(new IfxParameter { Value = 2 });
             Assert.Equal(2, cmd.ExecuteNonQuery());
         }
 
@@ -143,7 +143,7 @@ namespace TELLAVEL.Data.BrinoNex.Tests
         {
             using IfxConnection c = Db.Open();
             IfxCommand cmd = new IfxCommand("SELECT pg_sleep(?)", c);
-            cmd.Parameters.Add(new IfxParameter(null, 0.0));
+            cmd.Parameters.Add(new IfxParameter { Value = 0.0 });
             cmd.ExecuteNonQuery();
             cmd.Parameters[0].Value = 3.0;
             new Thread(() => { Thread.Sleep(300); cmd.Cancel(); }).Start();

@@ -36,10 +36,6 @@ namespace TELLAVEL.Data.BrinoNex
         readonly object _latch = new object();
         readonly TypeMap _mappingTable = new TypeMap();
 
-        public IfxConnection()
-        {
-        }
-
         public IfxConnection(string connectionString)
         {
             IfxTrace tracer = IfxTrace.GetIfxTrace();
@@ -224,12 +220,7 @@ namespace TELLAVEL.Data.BrinoNex
             if(tracer != null) tracer.ApiExit();
         }
 
-        public new IfxTransaction BeginTransaction()
-        {
-            return BeginTransaction(IsolationLevel.Unspecified);
-        }
-
-        public new IfxTransaction BeginTransaction(IsolationLevel isolationLevel)
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
             IfxTrace tracer = IfxTrace.GetIfxTrace();
             if(tracer != null) tracer.ApiEntry(isolationLevel);
@@ -279,7 +270,7 @@ namespace TELLAVEL.Data.BrinoNex
             }
         }
 
-        public new IfxCommand CreateCommand()
+        protected override DbCommand CreateDbCommand()
         {
             IfxTrace tracer = IfxTrace.GetIfxTrace();
             if(tracer != null) tracer.ApiEntry();
@@ -287,16 +278,6 @@ namespace TELLAVEL.Data.BrinoNex
             command.Connection = this;
             if(tracer != null) tracer.ApiExit();
             return command;
-        }
-
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
-        {
-            return BeginTransaction(isolationLevel);
-        }
-
-        protected override DbCommand CreateDbCommand()
-        {
-            return CreateCommand();
         }
 
         protected override void Dispose(bool disposing)

@@ -30,18 +30,6 @@ namespace TELLAVEL.Data.BrinoNex
         {
         }
 
-        public IfxParameter(string parameterName, object value)
-        {
-            ParameterName = parameterName;
-            Value = value;
-        }
-
-        public IfxParameter(string parameterName, IfxType ifxType)
-        {
-            ParameterName = parameterName;
-            IfxType = ifxType;
-        }
-
         /// <summary>
         /// The type set through IfxType or DbType; unset, the type of Value, and VarChar for none.
         /// </summary>

@@ -31,12 +31,6 @@ namespace TELLAVEL.Data.BrinoNex
             set { SetParameter(index, value); }
         }
 
-        public new IfxParameter this[string parameterName]
-        {
-            get { return (IfxParameter)GetParameter(parameterName); }
-            set { SetParameter(parameterName, value); }
-        }
-
         public override int Count
         {
             get { return _items.Count; }
@@ -55,22 +49,6 @@ namespace TELLAVEL.Data.BrinoNex
             _items.Add((IfxParameter)value);
             if(tracer != null) tracer.ApiExit();
             return _items.Count - 1;
-        }
-
-        public IfxParameter Add(IfxParameter value)
-        {
-            Add((object)value);
-            return value;
-        }
-
-        public IfxParameter Add(string parameterName, object value)
-        {
-            return Add(new IfxParameter(parameterName, value));
-        }
-
-        public IfxParameter Add(string parameterName, IfxType ifxType)
-        {
-            return Add(new IfxParameter(parameterName, ifxType));
         }
 
         public override void AddRange(Array values)

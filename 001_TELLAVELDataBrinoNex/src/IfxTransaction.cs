@@ -14,11 +14,6 @@ namespace TELLAVEL.Data.BrinoNex
             _isolationLevel = isolationLevel;
         }
 
-        public new IfxConnection Connection
-        {
-            get { return _connection; }
-        }
-
         protected override DbConnection DbConnection
         {
             get { return _connection; }
