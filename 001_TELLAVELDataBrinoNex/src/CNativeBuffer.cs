@@ -160,12 +160,20 @@ namespace TELLAVEL.Data.BrinoNex
                 default:
                     byte[] bytes = new byte[length];
                     Marshal.Copy(p, bytes, 0, length);
-                    if (Ifx32.SQL_C.BINARY == sqlC)
-                    {
-                        return bytes;
-                    }
-                    return (Ifx32.SQL_C.WCHAR == sqlC ? Encoding.Unicode : encoding).GetString(bytes);
+                    return GetValue(bytes, sqlC, encoding);
             }
+        }
+
+        /// <summary>
+        /// The value a text or binary C type's bytes hold: the reverse of GetBytes.
+        /// </summary>
+        internal static object GetValue(byte[] bytes, Ifx32.SQL_C sqlC, Encoding encoding)
+        {
+            if (Ifx32.SQL_C.BINARY == sqlC)
+            {
+                return bytes;
+            }
+            return (Ifx32.SQL_C.WCHAR == sqlC ? Encoding.Unicode : encoding).GetString(bytes);
         }
 
         /// <summary>

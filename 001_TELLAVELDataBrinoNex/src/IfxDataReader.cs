@@ -65,7 +65,8 @@ namespace TELLAVEL.Data.BrinoNex
         }
 
         /// <summary>
-        /// Keeps the buffers the parameters are bound to, for output values.
+        /// Holds the buffers the parameters are bound to while the reader lives; the command reads
+        /// the output values from them.
         /// </summary>
         internal void SetParameterBuffers(CNativeBuffer[] valueBuffers, CNativeBuffer[] lenIndBuffers)
         {
@@ -269,12 +270,7 @@ namespace TELLAVEL.Data.BrinoNex
                 data.Write((byte[])buffer.MarshalToManaged(0, Ifx32.SQL_C.BINARY, read, null), 0, read);
             }
             while (Ifx32.RETCODE.SUCCESS_WITH_INFO == retcode);
-            byte[] bytes = data.ToArray();
-            if (Ifx32.SQL_C.BINARY == sqlC)
-            {
-                return bytes;
-            }
-            return (Ifx32.SQL_C.WCHAR == sqlC ? Encoding.Unicode : _utf8).GetString(bytes);
+            return CNativeBuffer.GetValue(data.ToArray(), sqlC, _utf8);
         }
 
         public override object GetValue(int ordinal)
