@@ -76,6 +76,12 @@ namespace TELLAVEL.Data.BrinoNex.Tests
                     Assert.Equal(42, b.Value);
                     Assert.Equal("né6", t.Value);
                 }
+                Db.Run(c, "CREATE OR REPLACE FUNCTION pm_one() RETURNS int AS 'SELECT 1' LANGUAGE sql");
+                using (IfxCommand cmd = Proc(c, "pm_one"))
+                {
+                    Assert.Equal(1, cmd.ExecuteScalar());
+                    cmd.ExecuteNonQuery();
+                }
             }
         }
 
@@ -167,19 +173,55 @@ namespace TELLAVEL.Data.BrinoNex.Tests
         }
 
         [Fact]
-        public void RefCursorIdReadThenDriverRefusesCursor()
+        public void ReturnedCursorsAreReadThroughTheReader()
         {
             using (IfxConnection c = Db.Open())
             {
-                Db.Run(c, "CREATE OR REPLACE FUNCTION pm_cur() RETURNS bigint AS 'SELECT 1234567890123' LANGUAGE sql");
-                using (IfxCommand cmd = Proc(c, "pm_cur"))
+                Db.Run(c, "DROP TABLE IF EXISTS pm_emp; CREATE TABLE pm_emp (id int, name text); INSERT INTO pm_emp VALUES (1, 'a'), (2, 'b'), (3, 'c')");
+                Db.Run(c, "CREATE OR REPLACE FUNCTION pm_emps(lo int) RETURNS refcursor AS $$ DECLARE r refcursor := '101'; BEGIN OPEN r FOR SELECT id, name FROM pm_emp WHERE id >= lo ORDER BY id; RETURN r; END $$ LANGUAGE plpgsql");
+                Db.Run(c, "CREATE OR REPLACE FUNCTION pm_two(OUT x refcursor, OUT y refcursor) AS $$ BEGIN x := '201'; y := '202'; OPEN x FOR SELECT name FROM pm_emp WHERE id = 1; OPEN y FOR SELECT id FROM pm_emp WHERE id > 1 ORDER BY id; END $$ LANGUAGE plpgsql");
+                IfxTransaction t = (IfxTransaction)c.BeginTransaction();
+                using (IfxCommand cmd = Proc(c, "pm_emps"))
                 {
-                    IfxParameter cursor = Param(cmd, IfxType.Cursor, ParameterDirection.ReturnValue);
-                    IfxException e = Assert.Throws<IfxException>(() => cmd.ExecuteReader());
-                    Assert.Contains("HYC00", e.Message);
-                    Assert.Equal(1234567890123L, cursor.Value);
+                    cmd.Transaction = t;
+                    Param(cmd, IfxType.Cursor, ParameterDirection.ReturnValue);
+                    Param(cmd, IfxType.Integer, ParameterDirection.Input, 2);
+                    using (IfxDataReader r = cmd.ExecuteReader())
+                    {
+                        Assert.True(r.Read());
+                        Assert.Equal("2b", r.GetInt32(0) + r.GetString(1));
+                        Assert.True(r.Read());
+                        Assert.Equal(3, r.GetInt32(0));
+                        Assert.False(r.Read());
+                        Assert.False(r.NextResult());
+                    }
                 }
-                // The failure leaves the connection free for the next command.
+                using (IfxCommand cmd = Proc(c, "pm_two"))
+                {
+                    cmd.Transaction = t;
+                    Param(cmd, IfxType.Cursor, ParameterDirection.Output);
+                    Param(cmd, IfxType.Cursor, ParameterDirection.Output);
+                    using (IfxDataReader r = cmd.ExecuteReader())
+                    {
+                        Assert.True(r.Read());
+                        Assert.Equal("a", r.GetString(0));
+                        Assert.False(r.Read());
+                        Assert.True(r.NextResult());
+                        Assert.True(r.Read());
+                        Assert.Equal(2, r.GetInt32(0));
+                        Assert.True(r.Read());
+                        Assert.False(r.Read());
+                        Assert.False(r.NextResult());
+                    }
+                }
+                t.Commit();
+                // Outside a transaction the cursor is gone when the call returns: the server says so.
+                using (IfxCommand cmd = Proc(c, "pm_emps"))
+                {
+                    Param(cmd, IfxType.Cursor, ParameterDirection.ReturnValue);
+                    Param(cmd, IfxType.Integer, ParameterDirection.Input, 2);
+                    Assert.Contains("34000", Assert.Throws<IfxException>(() => cmd.ExecuteReader()).Message);
+                }
                 Assert.Equal(1, new IfxCommand("SELECT 1", c).ExecuteScalar());
             }
         }
