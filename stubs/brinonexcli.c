@@ -92,7 +92,7 @@ SQLRETURN SQL_API SQLPrepareW(SQLHSTMT stmt, SQLWCHAR *text, SQLINTEGER length)
         _cursorStmt = NULL;
         snprintf(fetch, sizeof fetch, "FETCH ALL FROM \"%ld\"", (long)_cursorId);
         do wide[i] = (unsigned char)fetch[i]; while (fetch[i++]);
-        return ((text_fn)dlsym(RTLD_NEXT, "SQLExecDirectW"))(stmt, wide, SQL_NTS);
+        return SQLExecDirectW(stmt, wide, SQL_NTS);
     }
     return SendText("SQLPrepareW", stmt, text, length);
 }
