@@ -165,6 +165,17 @@ namespace TELLAVEL.Data.BrinoNex
         }
 
         /// <summary>
+        /// The bytes of a text or binary value of the C type that the buffer holds, from the length
+        /// the interface reported: a longer value, or SQL_NO_TOTAL (-4), fills the buffer less the
+        /// terminator.
+        /// </summary>
+        internal int GetValueLength(long length, Ifx32.SQL_C sqlC)
+        {
+            int room = _length - ((Ifx32.SQL_C.WCHAR == sqlC) ? 2 : (Ifx32.SQL_C.CHAR == sqlC ? 1 : 0));
+            return (0 > length || length > room) ? room : (int)length;
+        }
+
+        /// <summary>
         /// The value a text or binary C type's bytes hold: the reverse of GetBytes.
         /// </summary>
         internal static object GetValue(byte[] bytes, Ifx32.SQL_C sqlC, Encoding encoding)

@@ -244,7 +244,6 @@ namespace TELLAVEL.Data.BrinoNex
         {
             CNativeBuffer buffer = _cmdWrapper._dataReaderBuf;
             bool isFixed = (Ifx32.SQL_C.CHAR != sqlC && Ifx32.SQL_C.WCHAR != sqlC && Ifx32.SQL_C.BINARY != sqlC);
-            int terminator = (Ifx32.SQL_C.WCHAR == sqlC) ? 2 : (Ifx32.SQL_C.CHAR == sqlC ? 1 : 0);
             MemoryStream data = new MemoryStream();
             Ifx32.RETCODE retcode;
             do
@@ -265,8 +264,7 @@ namespace TELLAVEL.Data.BrinoNex
                 {
                     return buffer.MarshalToManaged(0, sqlC, 0, null);
                 }
-                // SQL_NO_TOTAL (-4) or a length past the buffer: the buffer is full, less the terminator.
-                int read = (0 > length || length > buffer.Length - terminator) ? buffer.Length - terminator : (int)length;
+                int read = buffer.GetValueLength(length, sqlC);
                 data.Write((byte[])buffer.MarshalToManaged(0, Ifx32.SQL_C.BINARY, read, null), 0, read);
             }
             while (Ifx32.RETCODE.SUCCESS_WITH_INFO == retcode);

@@ -237,10 +237,7 @@ namespace TELLAVEL.Data.BrinoNex
                 userValue = DBNull.Value;
                 return;
             }
-            // Text longer than the buffer arrives cut to the buffer, less its terminator.
-            int terminator = (Ifx32.SQL_C.WCHAR == _boundMap._sql_c) ? 2 : (Ifx32.SQL_C.CHAR == _boundMap._sql_c ? 1 : 0);
-            int read = (int)Math.Min(length, value.Length - terminator);
-            userValue = _boundMap.ToManaged(value.MarshalToManaged(0, _boundMap._sql_c, read, _utf8));
+            userValue = _boundMap.ToManaged(value.MarshalToManaged(0, _boundMap._sql_c, value.GetValueLength(length, _boundMap._sql_c), _utf8));
         }
 
         internal void ClearBinding()
