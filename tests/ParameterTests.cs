@@ -154,6 +154,12 @@ namespace TELLAVEL.Data.BrinoNex.Tests
                     Assert.Equal("xy", cmd.ExecuteScalar());
                     Assert.Equal("y", cmd.Parameters[1].Value);
                 }
+                // A command that has never had a connection clones too, and runs once given one.
+                using (IfxCommand loose = (IfxCommand)((ICloneable)new IfxCommand("SELECT 'a' || 'b'")).Clone())
+                {
+                    loose.Connection = c;
+                    Assert.Equal("ab", loose.ExecuteScalar());
+                }
             }
         }
 
@@ -170,6 +176,10 @@ namespace TELLAVEL.Data.BrinoNex.Tests
             Assert.Equal(typeof(string), new IfxCommand("x", c).MappingTable.FromSqlType(Ifx32.SQL_TYPE.UDT_VARYING)._type);
             bytes.UserDefinedTypeFormat = "string";
             Assert.Equal(DbType.String, bytes.MappingTable.FromSqlType(Ifx32.SQL_TYPE.UDT_VARYING)._dbType);
+            // Set before the command has a connection, the format holds once it has one.
+            IfxCommand early = new IfxCommand("x") { UserDefinedTypeFormat = "Bytes", Connection = c };
+            Assert.Equal(DbType.Binary, early.MappingTable.FromIfxType(IfxType.Udt)._dbType);
+            Assert.Throws<ArgumentException>(() => new IfxCommand("x").UserDefinedTypeFormat = "xml");
         }
 
         [Fact]

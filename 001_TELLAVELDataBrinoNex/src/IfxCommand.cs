@@ -479,8 +479,10 @@ namespace TELLAVEL.Data.BrinoNex
 						_connection = value;
 						if (null != _connection) {
 							// Each command keeps its own copy of the connection's type map, so
-							// UserDefinedTypeFormat changes stay local to it.
+							// UserDefinedTypeFormat changes stay local to it; a format set earlier
+							// carries over to the copy.
 							mappingTable = _connection.MappingTable.Clone();
+							mappingTable.SetUserDefinedTypeMaps(userDefinedTypeFormat);
 						}
 						supportsCommandTimeout = true;
 						if (null != _connection) {
@@ -529,9 +531,9 @@ namespace TELLAVEL.Data.BrinoNex
                     cmdTracer.ApiEntry(value);
                 }
                 userDefinedTypeFormat = value;
-                // This needs a connection assigned first, since the type map is only cloned when a
-                // connection is set.
-                mappingTable.SetUserDefinedTypeMaps(value);
+                // With no connection yet there is no type map, so the format is only checked here;
+                // the Connection setter applies it when it copies one.
+                (mappingTable ?? new TypeMap()).SetUserDefinedTypeMaps(value);
                 if ( cmdTracer != null ){
                     cmdTracer.ApiExit();
                 }
@@ -829,7 +831,7 @@ namespace TELLAVEL.Data.BrinoNex
 			clone.supportsCommandTimeout = supportsCommandTimeout;
             clone.UpdatedRowSource  = UpdatedRowSource;
             clone.userDefinedTypeFormat = userDefinedTypeFormat;
-            clone.mappingTable = mappingTable.Clone();
+            clone.mappingTable = mappingTable?.Clone();
             clone.batchInsertSingleRowParameterCount = batchInsertSingleRowParameterCount;
             clone.isBatchInsert = isBatchInsert;
             if ((null != _parameterCollection) && (0 < Parameters.Count))
