@@ -164,8 +164,8 @@ namespace TELLAVEL.Data.BrinoNex
             {
                 if (null != _cmdWrapper)
                 {
-                    if (IntPtr.Zero != _cmdWrapper._stmt) { UnsafeNativeMethods.Ifx32.SQLFreeStmt(_cmdWrapper._stmt, (Ifx32.STMT)Ifx32.STMT.SQL_CLOSE); }
-                    if (IntPtr.Zero != _cmdWrapper._keyinfostmt) { UnsafeNativeMethods.Ifx32.SQLFreeStmt(_cmdWrapper._keyinfostmt, (Ifx32.STMT)Ifx32.STMT.SQL_CLOSE); }
+                    if (IntPtr.Zero != _cmdWrapper._stmt) { UnsafeNativeMethods.Ifx32.SQLFreeStmt(_cmdWrapper._stmt, Ifx32.STMT.SQL_CLOSE); }
+                    if (IntPtr.Zero != _cmdWrapper._keyinfostmt) { UnsafeNativeMethods.Ifx32.SQLFreeStmt(_cmdWrapper._keyinfostmt, Ifx32.STMT.SQL_CLOSE); }
                 }
                 CloseFromDataReader();
             }
@@ -384,14 +384,14 @@ namespace TELLAVEL.Data.BrinoNex
             Ifx32.RETCODE retcode = Ifx32.RETCODE.SUCCESS;
             if (IntPtr.Zero != hstmt) {
                 if (retcode == Ifx32.RETCODE.SUCCESS) {
-                    retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLFreeStmt(hstmt, (Ifx32.STMT)Ifx32.STMT.SQL_UNBIND);
+                    retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLFreeStmt(hstmt, Ifx32.STMT.SQL_UNBIND);
                 }
                 if (retcode == Ifx32.RETCODE.SUCCESS) {
-                    retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLFreeStmt(hstmt, (Ifx32.STMT)Ifx32.STMT.SQL_RESET_PARAMS);
+                    retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLFreeStmt(hstmt, Ifx32.STMT.SQL_RESET_PARAMS);
                 }
                 // The statement attribute is set even if the earlier frees failed, and its result
                 // replaces theirs as the return code.
-                retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 27, (System.IntPtr)1, (int)Ifx32.SQL_IS_UINTEGER);
+                retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 27, (System.IntPtr)1, Ifx32.SQL_IS_UINTEGER);
             }
             return retcode;
         }
@@ -689,10 +689,9 @@ namespace TELLAVEL.Data.BrinoNex
 		// Internal Methods for accessing private members
 
         internal IntPtr GetDescriptorHandle(Ifx32.SQL_ATTR descType){
-			short hdescindex = 10010;
-            // Descriptor attribute codes start at 10010, so subtracting it indexes the four cached
-            // slots; codes outside 10010..10013 would fall outside the array.
-            if (IntPtr.Zero == _hdesc[((short) descType-hdescindex)]){
+            // Descriptor attribute codes start at APP_ROW_DESC (10010), so subtracting it indexes
+            // the four cached slots; codes outside 10010..10013 would fall outside the array.
+            if (IntPtr.Zero == _hdesc[descType - Ifx32.SQL_ATTR.APP_ROW_DESC]){
 			    int length=0;
                 Ifx32.RETCODE retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLGetStmtAttrW(_cmdWrapper._stmt, (int)descType, _cmdWrapper._dataReaderBuf.Address, IntPtr.Size, out length);
 				if(retcode!=Ifx32.RETCODE.SUCCESS){
@@ -700,9 +699,9 @@ namespace TELLAVEL.Data.BrinoNex
 				}
 				// The handle is fetched once through the shared reader buffer and cached until
 				// Dispose or CloseFromConnection clears the slots.
-				_hdesc[((short)descType-hdescindex)] = Marshal.ReadIntPtr(_cmdWrapper._dataReaderBuf.Address, 0);
+				_hdesc[descType - Ifx32.SQL_ATTR.APP_ROW_DESC] = Marshal.ReadIntPtr(_cmdWrapper._dataReaderBuf.Address, 0);
 			}
-			return _hdesc[((short)descType-hdescindex)];
+			return _hdesc[descType - Ifx32.SQL_ATTR.APP_ROW_DESC];
 		}
 		
         
@@ -731,7 +730,7 @@ namespace TELLAVEL.Data.BrinoNex
                 // the flag.
                 if (_canceling)
                 {
-                    UnsafeNativeMethods.Ifx32.SQLFreeStmt(_cmdWrapper._stmt, (Ifx32.STMT)Ifx32.STMT.SQL_CLOSE);
+                    UnsafeNativeMethods.Ifx32.SQLFreeStmt(_cmdWrapper._stmt, Ifx32.STMT.SQL_CLOSE);
                     _canceling = false;
                 }
 
@@ -741,7 +740,7 @@ namespace TELLAVEL.Data.BrinoNex
                 if (_parameterCollection != null && _parameterCollection.Count > 0 &&
                     _parameterCollection.CollectionIsBound && _parameterCollection.BindingIsValid)
                 {
-                    Ifx32.RETCODE res = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLFreeStmt(locStmt, (Ifx32.STMT)Ifx32.STMT.SQL_UNBIND);
+                    UnsafeNativeMethods.Ifx32.SQLFreeStmt(locStmt, Ifx32.STMT.SQL_UNBIND);
                     _parameterCollection.CollectionIsBound = false;
                 }
             }
@@ -921,7 +920,7 @@ namespace TELLAVEL.Data.BrinoNex
                 reader = ExecuteReaderObject(CommandBehavior.Default, "ExecuteNonQuery");
                 reader.Close();
 				// RecordsAffected is read after Close so the count covers every result processed.
-				ret = ((IfxDataReader)reader).RecordsAffected;
+				ret = reader.RecordsAffected;
             }
             finally 
             {
@@ -996,9 +995,8 @@ namespace TELLAVEL.Data.BrinoNex
                     behavior |= CommandBehavior.SingleResult;
 
                 }
-                IntPtr hstmt = IntPtr.Zero;
+                IntPtr hstmt = GetStatementHandle();
                 IntPtr keyinfostmt = IntPtr.Zero;
-                hstmt = GetStatementHandle();
                 if (CommandBehavior.KeyInfo == (behavior & CommandBehavior.KeyInfo))
                 {
                     keyinfostmt = GetKeyInfoStatementHandle();
@@ -1012,7 +1010,7 @@ namespace TELLAVEL.Data.BrinoNex
 				// stays false and the attribute is not attempted again until the connection
 				// changes.
 				if (supportsCommandTimeout) {
-					retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, (int)Ifx32.SQL_ATTR.QUERY_TIMEOUT, (IntPtr)CommandTimeout, (int)Ifx32.SQL_IS_UINTEGER);
+					retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, (int)Ifx32.SQL_ATTR.QUERY_TIMEOUT, (IntPtr)CommandTimeout, Ifx32.SQL_IS_UINTEGER);
 					// FXCop suggested using do/while loop, but not needed since no real error handling here
 					if (retcode != Ifx32.RETCODE.SUCCESS) {
 						supportsCommandTimeout = false;
@@ -1066,7 +1064,7 @@ namespace TELLAVEL.Data.BrinoNex
                                         if (((_parameterCollection[paramIndex].userValue.GetType().Name == "Byte[]" && _parameterCollection[paramIndex].IfxType == IfxType.Blob))
                                              || ((_parameterCollection[paramIndex].userValue.GetType().Name == "Char[]" && _parameterCollection[paramIndex].IfxType == IfxType.Clob)))
                                         {
-                                            retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 2262, (System.IntPtr)Ifx32.SQL_TRUE, (int)Ifx32.SQL_IS_INTEGER);
+                                            retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 2262, (System.IntPtr)Ifx32.SQL_TRUE, Ifx32.SQL_IS_INTEGER);
                                             _loautoset = true;
                                             if (retcode != Ifx32.RETCODE.SUCCESS)
                                             {
@@ -1146,7 +1144,7 @@ namespace TELLAVEL.Data.BrinoNex
                         {
                             _parameterCollection[i].ClearBinding();
                         }
-                        ((IDisposable)dataReader).Dispose();
+                        dataReader.Dispose();
                     }
 
                     // cmdState is only non-Closed after ValidateConnectionAndTransaction has
@@ -1234,7 +1232,7 @@ namespace TELLAVEL.Data.BrinoNex
 
             AllocateStatementHandle(out hstmt);
 
-            Ifx32.RETCODE retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 2284, (System.IntPtr) Ifx32.SQL_TRUE, (int)Ifx32.SQL_IS_UINTEGER);
+            Ifx32.RETCODE retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 2284, (System.IntPtr) Ifx32.SQL_TRUE, Ifx32.SQL_IS_UINTEGER);
             if (retcode != Ifx32.RETCODE.SUCCESS && Ifx32.RETCODE.NO_DATA != retcode)
             {
                 _connection.HandleError(hstmt, Ifx32.SQL_HANDLE.STMT, retcode);
@@ -1242,7 +1240,7 @@ namespace TELLAVEL.Data.BrinoNex
 
             // The cursor parameter's value is read as a long and passed as a statement attribute
             // to attach the new handle to that returned cursor.
-            retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 2285, (System.IntPtr)(long)param.Value, (int)Ifx32.SQL_IS_INTEGER);
+            retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLSetStmtAttrW(hstmt, 2285, (System.IntPtr)(long)param.Value, Ifx32.SQL_IS_INTEGER);
             if (retcode != Ifx32.RETCODE.SUCCESS && Ifx32.RETCODE.NO_DATA != retcode)
             {
                 _connection.HandleError(hstmt, Ifx32.SQL_HANDLE.STMT, retcode);
@@ -1368,7 +1366,7 @@ namespace TELLAVEL.Data.BrinoNex
                 int dataOffset = rowIndex * batchInsertRowSize + batchInsertColumnsDataPosition[colIndex];
                 int lenOffset = rowIndex * batchInsertRowSize + batchInsertColumnsLengthPosition[colIndex];
 
-                _cmdWrapper._paramRowBindingBuffer.MarshalToNativeRowBinding(tempobject, this._parameterCollection[index].IfxType,
+                _cmdWrapper._paramRowBindingBuffer.MarshalToNativeRowBinding(tempobject, lparam.IfxType,
                             typeMap._sql_c, precision, batchInsertColumnsSize[colIndex], dbENcoding, dataOffset, lenOffset);
             }
         }
@@ -1638,7 +1636,6 @@ namespace TELLAVEL.Data.BrinoNex
             if(cmdTracer != null){
                 cmdTracer.ApiEntry();
             }
-			IntPtr hstmt = IntPtr.Zero;
 			IfxConnection.IfxPermission.Demand();
             if ((null == _connection) || !_connection.IsOpen) {
 				throw ADP.InvalidOperation(Res.IfxCommand_Prepare_ExpectsAnOpenConnection);
@@ -1649,7 +1646,7 @@ namespace TELLAVEL.Data.BrinoNex
 			}
             // obtain statement handle from CMDWrapper or create a new one
             // (failing if necessary)
-			hstmt = GetStatementHandle();
+			IntPtr hstmt = GetStatementHandle();
 
             // let the ODBC driver do some prepares
 			Ifx32.RETCODE retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLPrepareW(hstmt, AdjustedCommandText, -3);
@@ -1681,21 +1678,16 @@ namespace TELLAVEL.Data.BrinoNex
         // internal because DataAdapter wants to call at Fill/Update time, not just PrepareCommand
         internal Ifx32.RETCODE DescribeParameter(short paramNum, out Ifx32.SQL_TYPE sqlType, out ulong size, out short decDigits, out bool isNullable) {
             short sqlTypeLocal = 0;
-            ulong sizeLocal = 0;
-            short decDigitsLocal = 0;
             short isNullableLocal = 0;
 
-            Ifx32.RETCODE retcode = Ifx32.RETCODE.SUCCESS;
-            retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLDescribeParam(_cmdWrapper._stmt,
+            Ifx32.RETCODE retcode = (Ifx32.RETCODE)UnsafeNativeMethods.Ifx32.SQLDescribeParam(_cmdWrapper._stmt,
                 (ushort)(paramNum + 1),
                 out sqlTypeLocal,
-                out sizeLocal,
-                out decDigitsLocal,
+                out size,
+                out decDigits,
                 out isNullableLocal);
 
             sqlType = (Ifx32.SQL_TYPE)sqlTypeLocal;
-            size = sizeLocal;
-            decDigits = decDigitsLocal;
             isNullable = (isNullableLocal != 0);
             return retcode;
         }

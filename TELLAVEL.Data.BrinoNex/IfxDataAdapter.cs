@@ -579,7 +579,7 @@ namespace TELLAVEL.Data.BrinoNex
             {
                 if (this.batchInsertCommand == null)
                 {
-                    this.batchInsertCommand = ((IfxCommand)((ICloneable)command).Clone());
+                    this.batchInsertCommand = (IfxCommand)((ICloneable)command).Clone();
                     // The parameter count of a single row is recorded before later rows append
                     // theirs. With 3 parameters per row and 4 rows, the batch command holds 12
                     // parameters in row order, and this count is how they split back into rows.
