@@ -205,23 +205,23 @@ namespace TELLAVEL.Data.BrinoNex
             }
 
             if (disposing) { // release operational objects
-                IfxDataReader weakReference = null;
+                IfxDataReader liveReader = null;
                 if (null != weakDataReaderReference)
                 {
                     IfxDataReader o = (IfxDataReader) weakDataReaderReference.Target;
                     if (weakDataReaderReference.IsAlive)
                     {
-                        weakReference = o;
+                        liveReader = o;
                     }
 			    }
-                if (null != weakReference)
+                if (null != liveReader)
                 {
                     // A live reader is disposed under its mutex and takes over command cleanup, so
                     // this method returns early, before the wrapper, descriptor cache and base
                     // disposal.
-                    weakReference._mutexDispose.WaitOne();
-                    weakReference.OnTermDisposeCommand();
-                    weakReference._mutexDispose.ReleaseMutex();
+                    liveReader._mutexDispose.WaitOne();
+                    liveReader.OnTermDisposeCommand();
+                    liveReader._mutexDispose.ReleaseMutex();
                     return;
                 }
                 else
@@ -233,14 +233,14 @@ namespace TELLAVEL.Data.BrinoNex
                         _connection.RemoveCommand(this);
                         _connection = null;
                     }
-                    if ((null == weakReference) && (null != _cmdWrapper))
+                    if ((null == liveReader) && (null != _cmdWrapper))
                     {
                         // We are here when: Command is being canceled 
                         //                      AND
                         //                   ((there is not even a DataReader associated with this command, e.g:- you 
-                        //                   do not have any data in your table, or you have not read any rows yet, this case corresponds to weakReference==null
+                        //                   do not have any data in your table, or you have not read any rows yet, this case corresponds to liveReader==null
                         //                   OR
-                        //                   (there is a DataReader but has been closed on cancel, this case corresponds to weakReference.IsAlive = false)
+                        //                   (there is a DataReader but has been closed on cancel, this case corresponds to weakDataReaderReference.IsAlive = false)
                         //                   )
                         // dismiss handle we own:- on client, if no memory leak occurs, no need to be 
                         // paranoid and explicitly free the statement handle
@@ -1343,9 +1343,9 @@ namespace TELLAVEL.Data.BrinoNex
 
         private void PrepareRowBindingData(IntPtr stmt)
         {
-            Encoding dbENcoding = ValidateAndGetDbLocaleEncoding();
+            Encoding dbEncoding = ValidateAndGetDbLocaleEncoding();
 
-            if (dbENcoding == null)
+            if (dbEncoding == null)
                 throw new Exception("Invalid DatabaseLocale or ClientLocale, it should be zh_cn.utf8 or zh_cn.gb18030-2000.");
             //++++++++++++++++++++++++++ DATA AND LENGTH  ++++++++++++++++++++++++++++++
             for (int index = 0; index < _parameterCollection.Count; index++)
@@ -1367,7 +1367,7 @@ namespace TELLAVEL.Data.BrinoNex
                 int lenOffset = rowIndex * batchInsertRowSize + batchInsertColumnsLengthPosition[colIndex];
 
                 _cmdWrapper._paramRowBindingBuffer.MarshalToNativeRowBinding(tempobject, lparam.IfxType,
-                            typeMap._sql_c, precision, batchInsertColumnsSize[colIndex], dbENcoding, dataOffset, lenOffset);
+                            typeMap._sql_c, precision, batchInsertColumnsSize[colIndex], dbEncoding, dataOffset, lenOffset);
             }
         }
 
